@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Hides and disables itself straight away but stays alive 5 seconds so the pickup sound can
+/// finish.
+/// </summary>
+public class Key : MonoBehaviour
+{
+    private AudioSource pickupSound;
+    private bool pickedUp;
+    // Start is called before the first frame update
+    void Start()
+    {
+        pickupSound = GetComponent<AudioSource>();
+        pickedUp = false;
+    }
+
+    public bool PickedUp
+    {
+        get
+        {
+            return pickedUp;
+        }
+    }
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.gameObject.tag == "Player")
+        {
+            pickupSound.Play();
+            GetComponent<SpriteRenderer>().enabled = false;
+            // Disabling the collider stops a second trigger from giving another key.
+            GetComponent<Collider2D>().enabled = false;
+            other.GetComponent<PlayerState>().addKeys(1);
+            pickedUp = true;
+            Destroy(gameObject, 5);
+
+        }
+    }
+}

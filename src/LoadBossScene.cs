@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No members, so adding it to an object has no effect.
+/// </summary>
+public class LoadBossScene : MonoBehaviour
+{
+
+}
