@@ -20,7 +20,7 @@ public class BoomerangManager : MonoBehaviour {
 	private LineRenderer lineRenderer2;
 	private OverallState overallState;
 	private List<Rigidbody2D> boomerangList;
-	private CameraController cameraController;
+	private OldCameraController cameraController;
 	private ChargeBarScript chargeBarScript;
 	private PlayerController playerController;
 	private AudioSource throwSound;
@@ -60,7 +60,7 @@ public class BoomerangManager : MonoBehaviour {
 		lineRenderer2 = transform.Find ("Line Renderer 2").GetComponent<LineRenderer> ();
 		playerController = GetComponent<PlayerController> ();
 		chargeBarScript = GetComponent<ChargeBarScript> ();
-		cameraController = Camera.main.GetComponent<CameraController> ();
+		cameraController = Camera.main.GetComponent<OldCameraController> ();
 		boomerangList = new List<Rigidbody2D> ();
 		AudioSource[] audioSources = GetComponents<AudioSource> ();
 		throwSound = audioSources[0];
