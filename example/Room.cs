@@ -34,15 +34,22 @@ public static class Room
     public const int PlayerLayer = 8;
     /// <summary>The layer SwordPickupScript looks for swords on.</summary>
     public const int SwordLayer = 22;
+    /// <summary>The layer of the boomerang's solid bounce collider. The project's layer collision matrix keeps
+    /// it off its own, the player's and the swords' layers: it bounces off walls, not its thrower's feet nor a
+    /// boomerang split from it, and a splitter hears of a boomerang once, through the body's own trigger.</summary>
+    public const int BounceLayer = 9;
 
     /// <summary>Empties the world, names the build's scenes with this room's open, and builds the room as
-    /// its scene holds it (Awake runs once everything is built).</summary>
-    public static RoomObjects Load()
+    /// its scene holds it (Awake runs once everything is built). A level with more in it adds it through more.</summary>
+    public static RoomObjects Load(Action<RoomObjects> more = null)
     {
         Host.Reset();
         Host.SetScenes(SceneName, Scenes);
+        Physics2D.IgnoreLayerCollision(BounceLayer, BounceLayer);
+        Physics2D.IgnoreLayerCollision(BounceLayer, PlayerLayer);
+        Physics2D.IgnoreLayerCollision(BounceLayer, SwordLayer);
         var room = new RoomObjects();
-        Host.Load(() => Build(room));
+        Host.Load(() => { Build(room); more?.Invoke(room); });
         return room;
     }
 
@@ -266,6 +273,7 @@ public static class Room
         boomerang.AddComponent<SplitPower>();
         Child(boomerang, "sprite", typeof(SpriteRenderer));
         var bounce = Child(boomerang, "Bounce Collider");
+        bounce.layer = BounceLayer;
         Circle(bounce, 0.25f, false);
         Sound(bounce, "boomerang bounce", 0.3f);
         bounce.AddComponent<BoomerangBounce>();

@@ -75,7 +75,7 @@ public class BoomerangManager : MonoBehaviour {
 
 	public bool anyOnFire() {
 		foreach (Rigidbody2D b in boomerangList) {
-			if (b.GetComponent<BoomerangCollisions>().onFire) {
+			if (b != null && b.GetComponent<BoomerangCollisions>().onFire) {
 				return true;
 			}
 		}

@@ -72,10 +72,6 @@ public class CameraManager : MonoBehaviour
     void Awake()
     {
         cam = GetComponent<Camera>();
-        if (cam == null)
-        {
-            cam = Camera.main;
-        }
         follow = GetComponent<OldCameraController>();
         atPosition = false;
         atStartPos = true;
@@ -88,14 +84,7 @@ public class CameraManager : MonoBehaviour
     public static void setDirection(Directions direction)
     {
         atPosition = false;
-        CameraManager manager = Camera.main == null ? null : Camera.main.GetComponent<CameraManager>();
-        if (manager == null)
-        {
-            Debug.LogError("CameraManager: the main camera has no CameraManager, so it cannot leave the room.");
-            atPosition = true;
-            return;
-        }
-        manager.exitRoom(direction);
+        Camera.main.GetComponent<CameraManager>().exitRoom(direction);
     }
 
     /// <summary>

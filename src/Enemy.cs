@@ -539,7 +539,7 @@ public class Enemy : MonoBehaviour
 
         float velocity = bmgVelocity.magnitude;
         Vector3 dir = bmgVelocity.normalized;
-        Vector3 dir_perp = new Vector3(-dir.y, dir.x, 0) / Mathf.Pow(Mathf.Pow(dir.x, 2f) + Mathf.Pow(dir.x, 2f), .5f);
+        Vector3 dir_perp = new Vector3(-dir.y, dir.x, 0) / Mathf.Pow(Mathf.Pow(dir.x, 2f) + Mathf.Pow(dir.y, 2f), .5f);
         Vector3 dir_final = (dir + dir_perp).normalized;
         // Raising the speed to the power 1.05 makes strong hits push a little more than in
         // proportion. For example, 10 gives about 11.2.

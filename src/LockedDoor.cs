@@ -68,9 +68,9 @@ public class LockedDoor : MonoBehaviour
                 {
                     return;
                 }
-                // On a locked door without SceneChanger the key is taken on every stay frame,
-                // since changed is not set on that path.
+                // One key unlocks the door for good, so later stay frames take no more keys.
                 other.gameObject.GetComponent<PlayerState>().removeKey();
+                isLocked = false;
             }
 
             if (GetComponent<SceneChanger>() != null)

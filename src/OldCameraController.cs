@@ -49,14 +49,13 @@ public class OldCameraController : MonoBehaviour {
     {
         Vector3 averagePosition = Vector3.zero;
         Vector3 positionSum = Vector3.zero;
-        // A default Bounds contains the origin, so extents are measured as if a target were at
-        // (0,0,0).
         Bounds b = new Bounds();
 
         for (int i = 0; i < Targets.Count; i++)
         {
             Vector3 position = Targets[i].transform.position;
             positionSum += position;
+            if (i == 0) b = new Bounds(position, Vector3.zero);
             b.Encapsulate(position);
         }//foreach
 

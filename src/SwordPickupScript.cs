@@ -102,6 +102,7 @@ public class SwordPickupScript : MonoBehaviour
             swordIcon.color = Color.Lerp(fadeOut, fadeIn, t);
             yield return null;
         }
+        swordIcon.color = fadeIn;
     }
 
     private IEnumerator fadeOutSword()
@@ -111,5 +112,6 @@ public class SwordPickupScript : MonoBehaviour
             swordIcon.color = Color.Lerp(fadeIn, fadeOut, t);
             yield return null;
         }
+        swordIcon.color = fadeOut;
     }
 }

@@ -118,11 +118,14 @@ namespace UnityEngine
         }
 
         static readonly HashSet<Pair> ignored = new HashSet<Pair>();
+        /// <summary>The layer collision matrix: pairs of layers (lower first) whose colliders never meet.</summary>
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         static Dictionary<Pair, Contact> contacts = new Dictionary<Pair, Contact>();
 
         internal static void Reset()
         {
             ignored.Clear();
+            ignoredLayers.Clear();
             contacts.Clear();
         }
 
@@ -130,6 +133,20 @@ namespace UnityEngine
         {
             if (ignore) ignored.Add(new Pair(collider1, collider2));
             else ignored.Remove(new Pair(collider1, collider2));
+        }
+
+        /// <summary>The project's layer collision matrix: colliders on these two layers never touch.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore) ignoredLayers.Add(key);
+            else ignoredLayers.Remove(key);
+        }
+
+        static bool Ignored(Collider2D a, Collider2D b)
+        {
+            int la = a.gameObject.layer, lb = b.gameObject.layer;
+            return ignored.Contains(new Pair(a, b)) || ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)));
         }
 
         static List<Collider2D> LiveColliders() =>
@@ -209,7 +226,7 @@ namespace UnityEngine
                     Collider2D a = withBody[i];
                     Rigidbody2D ra = bodyOf[a], rb = bodyOf[other];
                     var pair = new Pair(a, other);
-                    if (ReferenceEquals(ra, rb) || ignored.Contains(pair)) continue;
+                    if (ReferenceEquals(ra, rb) || Ignored(a, other)) continue;
                     bool trigger = a.isTrigger || other.isTrigger;
                     if (pushed.Contains(pair) || (Near(a, other, Skin) && Depth(a, other, out _) > (trigger ? 0 : -Skin)))
                         now[pair] = new Contact { pair = pair, bodyA = ra, bodyB = rb, trigger = trigger };
@@ -228,7 +245,7 @@ namespace UnityEngine
         {
             var own = solids.Where(c => ReferenceEquals(bodyOf[c], body)).ToList();
             float reach = body.velocity.magnitude * dt;
-            var others = solids.Where(o => !ReferenceEquals(bodyOf[o], body) && own.Any(c => !ignored.Contains(new Pair(c, o)) && Near(c, o, reach + Skin))).ToList();
+            var others = solids.Where(o => !ReferenceEquals(bodyOf[o], body) && own.Any(c => !Ignored(c, o) && Near(c, o, reach + Skin))).ToList();
             int steps = Math.Max(1, (int)Math.Ceiling(reach / piece));
             for (int i = 0; i < steps; i++)
             {
@@ -236,7 +253,7 @@ namespace UnityEngine
                 foreach (var c in own)
                     foreach (var o in others)
                     {
-                        if (ignored.Contains(new Pair(c, o))) continue;
+                        if (Ignored(c, o)) continue;
                         float depth = Depth(c, o, out var n);
                         if (depth <= 0) continue;
                         pushed.Add(new Pair(c, o));

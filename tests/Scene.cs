@@ -17,12 +17,12 @@ public static partial class Scene
         .Where(f => !f.IsLiteral && !f.IsInitOnly)
         .Select(f => (f, f.GetValue(null))).ToList();
 
-    /// <summary>Starts the game afresh on the example's room.</summary>
-    public static RoomObjects Room()
+    /// <summary>Starts the game afresh on the example's room, with what more a level holds.</summary>
+    public static RoomObjects Room(System.Action<RoomObjects> more = null)
     {
         foreach (var (field, value) in initialStatics) field.SetValue(null, value);
         Random.InitState(1);
-        var room = global::Room.Load();
+        var room = global::Room.Load(more);
         playerAnimator = new PlayerAnimator(room.Player.GetComponentInChildren<Animator>());
         return room;
     }
