@@ -13,7 +13,7 @@ public class FirePowerUp : MonoBehaviour
         }
         if (setFireOnContact && other.gameObject.tag == "Enemy")
         {
-            other.gameObject.GetComponent<Enemy>().setFire();
+            other.gameObject.GetComponentInParent<Enemy>().setFire();
         }
     }//ontriggerenter
 }

@@ -32,12 +32,12 @@ public class BarrelTests
         Object.Destroy(room.Guard);
         room.SpawnPoint.transform.position = new Vector3(-10, 6, 0);   // the player, above the guards' eyes
         Scene.Run(0.1f);
-        barrel.explode();
-        Scene.Run(1.25f);
-        Assert.Equal(12, below.GetComponent<Health>().health);
+        barrel.explode();   // as a cannon ball, a bomb or another barrel's blast sets it off
+        Assert.True(StealthTests.Until(() => below.GetComponent<Health>().health == 12, 1.5f));
         var push = below.GetComponent<Rigidbody2D>().velocity;
         Assert.False(float.IsNaN(push.x) || float.IsNaN(push.y));
         Assert.True(push.y < 0);
+        Scene.Run(Host.FrameTime);
         Assert.False(next);
         Assert.True(near.InCombat);
         Assert.False(far.InCombat);

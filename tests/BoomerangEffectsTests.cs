@@ -82,8 +82,7 @@ public class BoomerangEffectsTests
         Scene.Run(0.1f);
         var player = PlayerController.Player.transform.position;
         var aim = target.transform.position;
-        var onTheWay = player + (aim - player).normalized * 1.5f;
-        if (throughFire) Scene.FirePickup(onTheWay.x, onTheWay.y);
+        if (throughFire) Scene.FirePickup(player + (aim - player).normalized * 1.5f);
         var fire = target.GetComponentsInChildren<SpriteRenderer>()[fireOverlay];
         float before = health();
 
@@ -94,6 +93,15 @@ public class BoomerangEffectsTests
         float hit = health();
         Scene.Run(2.1f);
         Assert.Equal(throughFire ? hit - 4 : hit, health(), 2);   // a burn takes 2 a second, twice
+    }
+
+    [Fact]
+    public void AGuardWalkingIntoAFireThatBurnsOnContactCatchesFire()
+    {
+        var room = Scene.Room();
+        Scene.FirePickup(6, -4.5f).setFireOnContact = true;   // on the guard's way to its first waypoint
+        var fire = room.Guard.GetComponentsInChildren<SpriteRenderer>()[1];
+        Assert.True(RunUntil(() => fire.enabled, 2));
     }
 
     [Fact]

@@ -65,6 +65,9 @@ public class BoomerangTests
         Assert.True(Host.RunUntil(() => !boomerang, 5f));
         Scene.Run(1f / 60);
         Assert.True(manager.Idle());
+        Host.Hold(KeyCode.S);                                                  // the throw state has ended
+        Scene.Run(0.1f);
+        Assert.True(room.Player.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsTag("walk"));
     }
 
     [Fact]

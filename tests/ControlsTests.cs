@@ -53,9 +53,13 @@ public class ControlsTests
         Scene.Run(0.1f);
         Assert.Equal(ControlsManager.InputDevice.keyboard, controls.RecentDevice);
         Host.SetAxis("Left Stick X", 0.5f);
+        Host.Hold(KeyCode.W);                                                  // both at once: it stays
+        Scene.Run(0.1f);
+        Assert.Equal(ControlsManager.InputDevice.keyboard, controls.RecentDevice);
+        Host.Release(KeyCode.W);
         Scene.Run(0.1f);
         Assert.Equal(ControlsManager.InputDevice.controller, controls.RecentDevice);
-        Host.Hold(KeyCode.W);                                                  // both at once: it stays
+        Host.Hold(KeyCode.W);
         Scene.Run(0.1f);
         Assert.Equal(ControlsManager.InputDevice.controller, controls.RecentDevice);
         Host.SetAxis("Left Stick X", 0f);

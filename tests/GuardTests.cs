@@ -120,8 +120,9 @@ public class GuardTests
         guard.attackType = Enemy.AttackType.ranged;
         Scene.Run(0.1f);
         room.Player.GetComponent<PlayerState>().TriggerKnockbackAndTakeDamage(4, Vector3.right);
+        Random.InitState(2);   // as above: a pickup drops
         guard.takeDamage(15);
-        Scene.Run(2.5f);   // the player's blink ends
+        Scene.Run(0.5f);
         var pickup = GameObject.FindGameObjectWithTag("HealthPickup");
         room.Player.transform.position = pickup.transform.position;
         Scene.Run(0.1f);

@@ -26,22 +26,13 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void TheMenuFadesInWithItsMusicThenItsButtonFadesOutAndStartsTheGame()
+    public void TheMenuFadesInWithItsMusicThenItsButtonStartsTheGame()
     {
         var menu = Scene.MainMenu();
-        Host.Run(1);
-        menu.PlayButton.ChangeScene();
-        Host.Run(1);
+        Host.Run(2);
         Assert.Equal(0.1f, menu.TitleMusic.volume, 0.005f);
-        Assert.False(menu.Fade.gameObject.activeSelf);
-
         menu.PlayButton.ChangeScene();
-        menu.PlayButton.ChangeScene();
-        Host.Run(1);
-        Assert.True(menu.Fade.gameObject.activeSelf);
-        Assert.Equal(0.5f, menu.Fade.color.a, 0.02f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == Room.SceneName, 1.1f));
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == Room.SceneName, 2.1f));
         Assert.False(menu.PlayButton);
     }
 

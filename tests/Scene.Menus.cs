@@ -18,13 +18,11 @@ public sealed class MainMenuObjects
 
 public static partial class Scene
 {
-    /// <summary>The layer of the characters' sorting colliders; the project's layer collision matrix lets it
-    /// meet itself alone.</summary>
+    /// <summary>The characters' sorting colliders' layer; the project's layer matrix lets it meet itself alone.</summary>
     public const int CharacterLayer = 23;
 
-    /// <summary>The parrot guide at (x, y), tagged as the tutorials find it, with its sound randomizer; it plays
-    /// the room-enter texts one after another, then the checklist steps. The tutorial level's player holds the
-    /// TutorialRoutines that the steps wait on.</summary>
+    /// <summary>The parrot guide, tagged as the tutorials find it, playing the room-enter texts, then the checklist
+    /// steps; the tutorial level's player holds the TutorialRoutines that the steps wait on.</summary>
     public static Parrot ParrotGuide(RoomObjects room, float x, float y, DisplayText[] intros, ChecklistText[] steps)
     {
         Parrot parrot = null;
@@ -55,10 +53,8 @@ public static partial class Scene
         return text;
     }
 
-    /// <summary>A checklist step at (x, y) in its trigger zone; a Dash step keeps the cannon firing, and the
-    /// step moves the wall away once done.</summary>
-    public static ChecklistText ChecklistStep(TutorialRoutines.State type, float x, float y, bool playOnEnter = false,
-        Cannon cannon = null, MovingWallScript wall = null)
+    /// <summary>A checklist step at (x, y) in its trigger zone; once done it moves the wall away.</summary>
+    public static ChecklistText ChecklistStep(TutorialRoutines.State type, float x, float y, MovingWallScript wall = null)
     {
         ChecklistText step = null;
         Host.Load(() =>
@@ -67,15 +63,13 @@ public static partial class Scene
             Kit.Box(go, 3, 3, true);
             step = go.AddComponent<ChecklistText>();
             step.tutorialType = type;
-            step.playOnEnter = playOnEnter;
-            step.cannon = cannon;
             step.movingWallScript = wall;
         });
         return step;
     }
 
-    /// <summary>The object of the tutorial's script beside the info panel (its panel and text, the blinking
-    /// prompt), the world prompt, the parrot's portrait and the parrot's waypoint.</summary>
+    /// <summary>The tutorial's script object beside its info panel (panel, text, blinking prompt), world prompt,
+    /// parrot portrait and the parrot's waypoint.</summary>
     static GameObject TutorialBox(string name, float x, float y)
     {
         var box = Kit.Place(name, x, y);
@@ -88,8 +82,7 @@ public static partial class Scene
         return Kit.Child(box, name + " Zone");
     }
 
-    /// <summary>The tutorial guard's demonstration attack, every two seconds, on a target at (x, y) until the
-    /// text has played.</summary>
+    /// <summary>The tutorial guard's attack, every two seconds, on a target at (x, y) until the text has played.</summary>
     public static ShowAttackForTutorial AttackDemo(GameObject guard, float x, float y, DisplayText text)
     {
         ShowAttackForTutorial demo = null;
@@ -121,13 +114,11 @@ public static partial class Scene
         return wall;
     }
 
-    /// <summary>The main menu scene (the world emptied first): the full-screen fade over the play button, which
-    /// starts the example's room, and the title music.</summary>
+    /// <summary>The main menu scene: the fade over the play button, which starts the example's room, and the
+    /// title music.</summary>
     public static MainMenuObjects MainMenu()
     {
-        Host.Reset();
-        foreach (var (field, value) in initialStatics) field.SetValue(null, value);
-        Host.SetScenes("MainMenu", global::Room.Scenes);
+        EmptyWorld("MainMenu");
         var menu = new MainMenuObjects();
         Host.Load(() =>
         {
@@ -159,12 +150,10 @@ public static partial class Scene
         return music;
     }
 
-    /// <summary>The credits scene (the world emptied first): the scrolling credits and their music.</summary>
+    /// <summary>The credits scene: the scrolling credits and their music.</summary>
     public static CreditsScript Credits()
     {
-        Host.Reset();
-        foreach (var (field, value) in initialStatics) field.SetValue(null, value);
-        Host.SetScenes("CreditsScene", global::Room.Scenes);
+        EmptyWorld("CreditsScene");
         CreditsScript credits = null;
         Host.Load(() =>
         {
@@ -173,6 +162,14 @@ public static partial class Scene
             credits.music = Music(canvas, "credits", 1f);
         });
         return credits;
+    }
+
+    /// <summary>No objects, the game's statics as at its start, that scene of the example's build open.</summary>
+    static void EmptyWorld(string scene)
+    {
+        Host.Reset();
+        foreach (var (field, value) in initialStatics) field.SetValue(null, value);
+        Host.SetScenes(scene, global::Room.Scenes);
     }
 
     static AudioSource Music(GameObject go, string clip, float volume)
@@ -184,9 +181,8 @@ public static partial class Scene
         return source;
     }
 
-    /// <summary>The trigger under each character's sprite by which CharacterCollision draws it in front or
-    /// behind, by its feet; the sprites start in front (order 1). The host's set-up applies the project's
-    /// layer collision matrix: the characters' layer meets itself alone.</summary>
+    /// <summary>The trigger under each character's sprite by which CharacterCollision sorts it by its feet (order 1
+    /// in front); the host's set-up applies the project's layer matrix.</summary>
     public static void CharacterColliders(params GameObject[] characters)
     {
         Host.Load(() =>
@@ -219,8 +215,7 @@ public static partial class Scene
         return flame;
     }
 
-    /// <summary>The text package's Benchmark03 example on its own object: labels as TextMeshPro (0) or
-    /// TextMesh with the font (other).</summary>
+    /// <summary>The text package's Benchmark03 example: labels as TextMeshPro (0) or as TextMesh with the font.</summary>
     public static TMPro.Examples.Benchmark03 Benchmark03(int spawnType, Font font)
     {
         TMPro.Examples.Benchmark03 benchmark = null;

@@ -62,7 +62,7 @@ public class TutorialTests
     {
         var room = Scene.Room();
         var text = Scene.TutorialText(-3, -4, true);
-        Scene.ParrotGuide(room, -10, 0, new DisplayText[0], new ChecklistText[0]);
+        var parrot = Scene.ParrotGuide(room, -10, 0, new DisplayText[0], new ChecklistText[0]);
         var cameras = Camera.main.GetComponent<CameraManager>();
         Scene.Run(1);
         Host.Press(KeyCode.Space);
@@ -82,6 +82,7 @@ public class TutorialTests
         Host.Press(KeyCode.Space);
         Scene.Run(1);
         Assert.True(text.Playing);
+        Assert.True(RunUntil(() => parrot.ParrotSounds.GetComponent<AudioSource>().isPlaying, 2));
         Assert.True(Dismiss(text));
         Assert.True(cameras.atStartPos);
         Assert.Equal(start, Camera.main.transform.position);
@@ -183,5 +184,27 @@ public class TutorialTests
         Assert.False(wall);
         Assert.Equal(0, wall.fBefore.color.a);
         Assert.True(room.Player.transform.position.x > -4);
+    }
+
+    [Fact]
+    public void TheInstructionPromptTakesTheSpritesAndTextOfTheDeviceUsedLast()
+    {
+        var room = Scene.Room();
+        var prompts = room.Player.GetComponent<GeneralButtonPrompts>();
+        var text = UIManager.InstructionCanvas.GetComponentInChildren<TextMeshProUGUI>();
+        Scene.Run(0.1f);
+        Assert.Equal(prompts.keyboardSprites, text.spriteAsset);
+        Host.SetAxis("Left Stick X", 0.5f);
+        Scene.Run(0.1f);
+        Assert.Equal(prompts.controllerSprites, text.spriteAsset);
+        prompts.setText(GeneralButtonPrompts.State.Aim);
+        Scene.Run(0.5f);
+        Assert.True(text.alpha < 1);
+        Scene.Run(1.5f);
+        Assert.Equal("<sprite=3> Hold to Aim", text.text);
+        Assert.True(text.alpha >= 1);
+        prompts.setText(GeneralButtonPrompts.State.Aim);
+        Scene.Run(0.1f);
+        Assert.True(text.alpha >= 1);
     }
 }

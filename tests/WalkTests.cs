@@ -34,6 +34,21 @@ public class WalkTests
         Assert.DoesNotContain(Object.FindObjectsOfType<SpriteRenderer>(), s => s.name == "Dash Fade(Clone)");
     }
 
+    [Fact]
+    public void OutOfCombatTheStaminaBarShowsOnlyUntilTheStaminaIsBackToFull()
+    {
+        var room = Scene.Room();
+        var bar = room.Player.transform.Find("Stamina Bar Canvas").GetComponent<CanvasGroup>();
+        Object.Destroy(room.Guard);
+        Scene.Run(0.5f);
+        Assert.Equal(0f, bar.alpha);
+        Host.Press(KeyCode.Space);
+        Scene.Run(0.5f);
+        Assert.Equal(1f, bar.alpha);
+        Scene.Run(4.5f);                                                       // 1.9 s to refill, 2 s to fade
+        Assert.Equal(0f, bar.alpha);
+    }
+
     [Theory]
     [InlineData(1f, 0f, 4.5f)]
     [InlineData(1f, 1f, 4.5f)]          // diagonal is not faster
