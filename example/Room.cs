@@ -311,10 +311,10 @@ public static class Room
 
     // ---- small helpers -------------------------------------------------------------------------
 
-    static GameObject Place(string name, float x, float y, params Type[] components) =>
+    public static GameObject Place(string name, float x, float y, params Type[] components) =>
         At(Child(null, name, components), x, y);
 
-    static GameObject Prefab(string name, params Type[] components)
+    public static GameObject Prefab(string name, params Type[] components)
     {
         var go = Host.Prefab(name);
         foreach (var type in components) go.AddComponent(type);
@@ -322,7 +322,7 @@ public static class Room
     }
 
     /// <summary>A new object under parent (none: at the scene's root), then its components in order.</summary>
-    static GameObject Child(GameObject parent, string name, params Type[] components)
+    public static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent?.transform, false);
@@ -330,27 +330,27 @@ public static class Room
         return go;
     }
 
-    static GameObject At(GameObject go, float x, float y)
+    public static GameObject At(GameObject go, float x, float y)
     {
         go.transform.localPosition = new Vector3(x, y, 0);
         return go;
     }
 
-    static void Box(GameObject go, float width, float height, bool trigger)
+    public static void Box(GameObject go, float width, float height, bool trigger)
     {
         var box = go.AddComponent<BoxCollider2D>();
         box.size = new Vector2(width, height);
         box.isTrigger = trigger;
     }
 
-    static void Circle(GameObject go, float radius, bool trigger)
+    public static void Circle(GameObject go, float radius, bool trigger)
     {
         var circle = go.AddComponent<CircleCollider2D>();
         circle.radius = radius;
         circle.isTrigger = trigger;
     }
 
-    static void Sound(GameObject go, string clip, float seconds, bool loop = false)
+    public static void Sound(GameObject go, string clip, float seconds, bool loop = false)
     {
         var source = go.AddComponent<AudioSource>();
         source.clip = Host.Clip(clip, seconds);

@@ -2,6 +2,7 @@
 // wind, and the player's trigger that takes the keys a boomerang brings back; and the player's throw.
 using System.Linq;
 using UnityEngine;
+using Kit = Room;
 
 public static partial class Scene
 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Kit = Room;
 
 public static partial class Scene
 {
@@ -49,9 +50,7 @@ public static partial class Scene
         Flag flag = null;
         Host.Load(() =>
         {
-            var henchmen = Host.Prefab("Henchmen");
-            var henchman = UnityEngine.Object.Instantiate(room.Guard, henchmen.transform);
-            henchman.GetComponent<Enemy>().use_waypoints = false;
+            var henchman = HenchmanPrefab(room, "Henchman", Enemy.AttackType.melee, false);
             var go = Kit.Place("Flag", x, y);
             Kit.Box(go, 1, 2, true);
             Kit.Child(go, "Idle Flag", typeof(SpriteRenderer));
@@ -158,47 +157,5 @@ public static partial class Scene
             room.Player.GetComponent<AStar>().Obstacles.Add(wall.GetComponent<Collider2D>());
         });
         return wall;
-    }
-
-    static class Kit
-    {
-        public static GameObject Place(string name, float x, float y, params Type[] components) => At(Child(null, name, components), x, y);
-
-        public static GameObject Prefab(string name, params Type[] components)
-        {
-            var go = Host.Prefab(name);
-            foreach (var type in components) go.AddComponent(type);
-            return go;
-        }
-
-        public static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent?.transform, false);
-            foreach (var type in components) go.AddComponent(type);
-            return go;
-        }
-
-        public static GameObject At(GameObject go, float x, float y)
-        {
-            go.transform.localPosition = new Vector3(x, y, 0);
-            return go;
-        }
-
-        public static void Box(GameObject go, float width, float height, bool trigger)
-        {
-            var box = go.AddComponent<BoxCollider2D>();
-            box.size = new Vector2(width, height);
-            box.isTrigger = trigger;
-        }
-
-        public static void Circle(GameObject go, float radius, bool trigger)
-        {
-            var circle = go.AddComponent<CircleCollider2D>();
-            circle.radius = radius;
-            circle.isTrigger = trigger;
-        }
-
-        public static void Sound(GameObject go, string clip, float seconds) => go.AddComponent<AudioSource>().clip = Host.Clip(clip, seconds);
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Kit = Room;
 
 /// <summary>What BossLevel built.</summary>
 public sealed class BossLevelObjects

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
+using Kit = Room;
 
 /// <summary>What MainMenu built.</summary>
 public sealed class MainMenuObjects
