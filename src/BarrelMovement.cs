@@ -35,10 +35,6 @@ public class BarrelMovement : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (rb == null)
-        {
-            return;
-        }
         if (hit)
         {
             if (!stopping)

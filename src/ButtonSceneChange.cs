@@ -39,10 +39,7 @@ public class ButtonSceneChange : MonoBehaviour
     {
         // Run from this button, since the fade image's own object is inactive until fadeOut
         // turns it on.
-        if (fadeScript != null)
-        {
-            yield return StartCoroutine(fadeScript.fadeOut());
-        }
+        yield return StartCoroutine(fadeScript.fadeOut());
         SceneManager.LoadScene(sceneName);
     }
 }
