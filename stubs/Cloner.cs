@@ -67,7 +67,7 @@ namespace UnityEngine
                     if (f.IsInitOnly && !engine) continue;
                     if (engine && (f.Name == "awoken" || f.Name == "started" || f.Name.Contains("parentValue") || f.Name.Contains("children"))) continue;
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (!engine && f.IsNotSerialized) continue;
+                    if (!engine && f.IsDefined(typeof(NonSerializedAttribute))) continue;
                     f.SetValue(target, Remap(f.GetValue(source), map));
                 }
             }
