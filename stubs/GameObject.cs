@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool keptOnLoad;
         internal bool asset;
-        internal readonly int serial;
 
         public string tag = "Untagged";
         public int layer;
@@ -23,7 +22,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            serial = World.Register(this);
+            World.Register(this);
             Attach(new Transform());
             foreach (var t in components) AddComponent(t);
         }
