@@ -32,6 +32,12 @@ public static class Room
     /// <summary>The player's layer. BoomerangManager's aim mask (-19578629) leaves out layers 2, 8-13, 15,
     /// 17, 19, 21 and 24, so the aim line passes the player; walls stay on layer 0, which it takes in.</summary>
     public const int PlayerLayer = 8;
+    /// <summary>The layer of the boomerang's body.</summary>
+    public const int BoomerangLayer = 10;
+    /// <summary>The layer of the player's retrieve trigger: Ignore Raycast, which raycasts and overlaps leave out
+    /// by default; the layer collision matrix lets it meet the boomerang's body alone, so a guard's sword or a
+    /// bottle does not reach the player through it.</summary>
+    public const int RetrieveLayer = 2;
     /// <summary>The layer SwordPickupScript looks for swords on.</summary>
     public const int SwordLayer = 22;
     /// <summary>The layer of the boomerang's solid bounce collider. The project's layer collision matrix keeps
@@ -48,6 +54,8 @@ public static class Room
         Physics2D.IgnoreLayerCollision(BounceLayer, BounceLayer);
         Physics2D.IgnoreLayerCollision(BounceLayer, PlayerLayer);
         Physics2D.IgnoreLayerCollision(BounceLayer, SwordLayer);
+        for (int layer = 0; layer < 32; layer++)
+            if (layer != BoomerangLayer) Physics2D.IgnoreLayerCollision(RetrieveLayer, layer);
         var room = new RoomObjects();
         Host.Load(() => { Build(room); more?.Invoke(room); });
         return room;
@@ -187,6 +195,11 @@ public static class Room
         var staminaBar = At(Child(player, "Stamina Bar Canvas", typeof(Canvas), typeof(CanvasGroup)), 0, 1);
         staminaBar.AddComponent<StaminaBarScript>().staminaFillArray = Enumerable.Range(1, 3)
             .Select(i => Child(staminaBar, "Stamina " + i, typeof(Image)).GetComponent<Image>()).ToArray();
+        // The trigger that takes the keys a returning boomerang brings.
+        var retrieve = Child(player, "Boomerang Retrieve");
+        retrieve.layer = RetrieveLayer;
+        Circle(retrieve, 2, true);
+        retrieve.AddComponent<BoomerangRetrieve>();
     }
 
     /// <summary>A melee guard patrolling between the waypoints.</summary>
@@ -257,10 +270,11 @@ public static class Room
         room.Coconut = HealthPickup("Coconut");
 
         // The boomerang: its sounds by index [0] normal, [1] fire, [2] fire tornado, [3] tornado;
-        // GetChild(0) is the spinning sprite; the solid bounce collider is a child, the body's own
-        // collider a trigger.
+        // GetChild(0) is the spinning sprite; the solid bounce collider is a child with a fully bouncy
+        // material, the body's own collider a trigger.
         var boomerang = Prefab("Boomerang");
         boomerang.tag = "Boomerang";
+        boomerang.layer = BoomerangLayer;
         room.BoomerangPrefab = boomerang.AddComponent<Rigidbody2D>();
         Circle(boomerang, 0.35f, true);
         Sound(boomerang, "boomerang", 0.8f, true);
@@ -275,6 +289,7 @@ public static class Room
         var bounce = Child(boomerang, "Bounce Collider");
         bounce.layer = BounceLayer;
         Circle(bounce, 0.25f, false);
+        bounce.GetComponent<Collider2D>().sharedMaterial = new PhysicsMaterial2D { name = "Bouncy", bounciness = 1 };
         Sound(bounce, "boomerang bounce", 0.3f);
         bounce.AddComponent<BoomerangBounce>();
         Child(boomerang, "tornado", typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>().enabled = false;

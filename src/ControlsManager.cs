@@ -10,7 +10,7 @@ public class ControlsManager
 {
     public enum ButtonType
     {
-        Horizontal, Vertical, Aim, Shoot, Dash, Cancel, Pause, MouseX, MouseY
+        Horizontal, Vertical, Aim, Shoot, Dash, Cancel, Pause, Sword, MouseX, MouseY
     }
 
     public enum InputDevice
@@ -82,10 +82,12 @@ public class ControlsManager
     public void Init()
     {
         // Keyboard and mouse: W A S D walk, the right mouse button aims, the left one charges and
-        // throws on release, Space dashes, E calls the boomerang back, Escape pauses.
+        // throws on release, Space dashes, E calls the boomerang back, F picks up or drops a sword,
+        // Escape pauses.
         // Controller: the left stick walks, the right stick aims, the left trigger aims, the right
         // trigger charges and throws on release, A (button 0) dashes, B (button 1) calls the
-        // boomerang back, Start (button 7) pauses. Stick axes read +1 right and up.
+        // boomerang back, X (button 2) picks up or drops a sword, Start (button 7) pauses. Stick
+        // axes read +1 right and up.
         bindings = new Dictionary<ButtonType, Binding>
         {
             //                                    keyboard and mouse                controller
@@ -96,6 +98,7 @@ public class ControlsManager
             { ButtonType.Shoot,      new Binding(KeyCode.None,  KeyCode.Mouse0,    KeyCode.None,             "Right Trigger",  triggerDeadZone) },
             { ButtonType.Dash,       new Binding(KeyCode.None,  KeyCode.Space,     KeyCode.JoystickButton0,  null,             0f) },
             { ButtonType.Cancel,     new Binding(KeyCode.None,  KeyCode.E,         KeyCode.JoystickButton1,  null,             0f) },
+            { ButtonType.Sword,      new Binding(KeyCode.None,  KeyCode.F,         KeyCode.JoystickButton2,  null,             0f) },
             { ButtonType.Pause,      new Binding(KeyCode.None,  KeyCode.Escape,    KeyCode.JoystickButton7,  null,             0f) },
             { ButtonType.MouseX,     new Binding(KeyCode.None,  KeyCode.None,      KeyCode.None,             "Right Stick X",  stickDeadZone) },
             { ButtonType.MouseY,     new Binding(KeyCode.None,  KeyCode.None,      KeyCode.None,             "Right Stick Y",  stickDeadZone) },

@@ -15,5 +15,9 @@ public class FirePowerUp : MonoBehaviour
         {
             other.gameObject.GetComponentInParent<Enemy>().setFire();
         }
+        if (setFireOnContact && other.gameObject.tag == "Player")
+        {
+            other.gameObject.GetComponent<PlayerState>().setFire();
+        }
     }//ontriggerenter
 }

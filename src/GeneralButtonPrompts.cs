@@ -61,8 +61,11 @@ public class GeneralButtonPrompts : MonoBehaviour
             return;
         }
         textState = nextTextState;
+        instructionText.enabled = true;
         string text = TextByStateAndInputDevice(nextTextState);
-        // Overlapping calls run fades side by side; the last one to set text wins.
+        // A new prompt takes over from a fade in progress: two fades side by side, one fading out and
+        // the other in, would hold the alpha where it is for good.
+        StopAllCoroutines();
         StartCoroutine(fadeInAndOut(text, nextTextState));
     }
 
@@ -75,8 +78,6 @@ public class GeneralButtonPrompts : MonoBehaviour
             yield return null;
         }
         instructionText.text = text;
-        // instructionText is disabled in Start and not enabled here, so the component must be
-        // enabled elsewhere for the text to show.
         while (instructionText.alpha < 1)
         {
             instructionText.alpha += .02f;

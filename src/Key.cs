@@ -24,13 +24,16 @@ public class Key : MonoBehaviour
     }
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.gameObject.tag == "Player")
+        bool byBoomerang = other.gameObject.tag == "Boomerang";
+        if (other.gameObject.tag == "Player" || byBoomerang)
         {
             pickupSound.Play();
             GetComponent<SpriteRenderer>().enabled = false;
             // Disabling the collider stops a second trigger from giving another key.
             GetComponent<Collider2D>().enabled = false;
-            other.GetComponent<PlayerState>().addKeys(1);
+            // A boomerang carries the key back; BoomerangRetrieve hands it to the player.
+            if (byBoomerang) other.GetComponent<BoomerangCollisions>().keyCount++;
+            else other.GetComponent<PlayerState>().addKeys(1);
             pickedUp = true;
             Destroy(gameObject, 5);
 

@@ -22,6 +22,8 @@ public class OldCameraController : MonoBehaviour {
     }
 	private void FixedUpdate()
 	{
+        // The death and victory sequences hold the camera for their own pan and zoom.
+        if (PauseMenuScript.InDeathScreen) return;
         // Set the target location of the camera to the center of the targets
         CalculateCameraLocations();
         // Move the camera to the target

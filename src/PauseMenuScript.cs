@@ -98,6 +98,7 @@ public class PauseMenuScript : MonoBehaviour
         {
             bmg.handleCancel();
             bmg.StopCharging();
+            bmg.stopAimingBoomerang();
         }
 
         Time.timeScale = 0f;

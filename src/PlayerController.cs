@@ -182,6 +182,10 @@ public class PlayerController : MonoBehaviour
         float h = controls.GetAxis(ControlsManager.ButtonType.Horizontal);
         float v = controls.GetAxis(ControlsManager.ButtonType.Vertical);
         bool dash = controls.GetButtonDown(ControlsManager.ButtonType.Dash);
+        if (controls.GetButtonDown(ControlsManager.ButtonType.Sword))
+        {
+            swordScript.toggleSword();
+        }
 
         // Prevent action while fallen or getting up
         AnimatorStateInfo info = this.animator.GetCurrentAnimatorStateInfo(0);

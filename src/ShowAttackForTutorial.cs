@@ -34,6 +34,11 @@ public class ShowAttackForTutorial : MonoBehaviour
             this.AttackTargetIsStartPos = false;
             this.AttackPos = AttackTarget.position;
         }
+        else
+        {
+            // A ranged guard's target stays where it was placed.
+            this.StartPos = this.AttackPos = AttackTarget.position;
+        }
 
         // A far-past time makes the first Update fire an attack immediately, aimed at the target's
         // original spot.

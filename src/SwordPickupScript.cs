@@ -38,6 +38,15 @@ public class SwordPickupScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // The prompt follows what the sword button would do: drop the carried sword, or pick up
+        // one within reach.
+        bool swordInReach = false;
+        foreach (Collider2D col in Physics2D.OverlapCircleAll(transform.position, pickUpRange, layerMask))
+        {
+            swordInReach |= col.transform.root.tag.Equals("Splitter");
+        }
+        buttonPrompts.setText(pickedUpSword ? GeneralButtonPrompts.State.DropSword
+            : swordInReach ? GeneralButtonPrompts.State.PickUpSword : GeneralButtonPrompts.State.None);
     }
 
     public void toggleSword()

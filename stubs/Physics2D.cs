@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine's 2D physics (see README.md, "The stand-ins"): box and circle colliders,
 // axis-aligned (rotation is ignored); rigidbodies moved by velocity and linear drag on the fixed step, with
-// no gravity; solid colliders pushed out of each other and bounced; trigger and collision messages;
-// raycasts and circle overlaps.
+// no gravity; solid colliders pushed out of each other and bounced as their materials say; trigger and
+// collision messages; raycasts and circle overlaps.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,10 +9,18 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
+    /// <summary>How much a collision bounces: 0 keeps only the velocity along the surface, 1 reflects it whole.</summary>
+    public class PhysicsMaterial2D : Object
+    {
+        public float bounciness { get; set; }
+    }
+
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
+        /// <summary>None: the default material, which does not bounce.</summary>
+        public PhysicsMaterial2D sharedMaterial { get; set; }
 
         internal Vector2 Center => transform.TransformPoint(offset);
         internal virtual bool IsCircle => false;
@@ -239,8 +247,8 @@ namespace UnityEngine
         }
 
         /// <summary>Moves the body by its velocity in pieces short enough not to pass through a collider,
-        /// pushes its solid colliders out of the others (noting the pairs in pushed) and reflects its velocity
-        /// off them, then applies drag.</summary>
+        /// pushes its solid colliders out of the others (noting the pairs in pushed) and takes away its velocity
+        /// into them, giving back as much as their material's bounciness, then applies drag.</summary>
         static void Move(Rigidbody2D body, float dt, float piece, List<Collider2D> solids, Dictionary<Collider2D, Rigidbody2D> bodyOf, HashSet<Pair> pushed)
         {
             var own = solids.Where(c => ReferenceEquals(bodyOf[c], body)).ToList();
@@ -259,11 +267,15 @@ namespace UnityEngine
                         pushed.Add(new Pair(c, o));
                         body.transform.position += (Vector3)(n * depth);
                         float into = Vector2.Dot(body.velocity, n);
-                        if (into < 0) body.velocity -= n * (2 * into);
+                        if (into < 0) body.velocity -= n * ((1 + Bounciness(c, o)) * into);
                     }
             }
             body.velocity *= 1 / (1 + body.drag * dt);
         }
+
+        /// <summary>Where both colliders have a material, the larger bounciness counts.</summary>
+        static float Bounciness(Collider2D a, Collider2D b) =>
+            Math.Max(a.sharedMaterial?.bounciness ?? 0, b.sharedMaterial?.bounciness ?? 0);
 
         static void Send(Contact c, string phase)
         {

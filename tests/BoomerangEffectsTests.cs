@@ -196,14 +196,17 @@ public class BoomerangEffectsTests
     }
 
     [Fact]
-    public void KeysABoomerangBringsBackReachThePlayer()
+    public void AKeyTheBoomerangPassesThroughIsCarriedBackToThePlayerOnce()
     {
         var room = Scene.Room();
-        Scene.RetrieveTrigger(room);
-        var boomerang = Scene.Throw(new Vector3(-4, 4, 0));
-        var carried = boomerang.GetComponent<BoomerangCollisions>();
-        carried.keyCount = 2;   // nothing in the game's code hands a boomerang a key
+        var key = room.Key.GetComponent<Key>();
+        var boomerang = Scene.Throw(room.Key.transform.position);
+        Assert.True(RunUntil(() => key.PickedUp, 0.5f));
+        Assert.False(room.Key.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(0, PlayerState.keyCount);   // carried, not yet handed over
         Assert.True(RunUntil(() => !boomerang, 4));
-        Assert.Equal(2, PlayerState.keyCount);
+        Assert.Equal(1, PlayerState.keyCount);
+        ThrowAndCatch(new Vector3(-4, -4, 0));    // over the spot where the key lay
+        Assert.Equal(1, PlayerState.keyCount);
     }
 }

@@ -129,6 +129,8 @@ public class BossTests
         Assert.True(PauseMenuScript.GamePaused);
 
         Assert.False(RunUntil(level, () => SceneManager.GetActiveScene().name != Scene.BossSceneName, 7.5f));
+        Assert.InRange(Camera.main.orthographicSize, 5f, 5.2f);   // still zoomed in on the boss
+        Assert.True(Vector2.Distance(Camera.main.transform.position, boss.transform.position) < 0.5f);
         Assert.True(RunUntil(level, () => SceneManager.GetActiveScene().name == "CreditsScene", 1.5f));
     }
 }

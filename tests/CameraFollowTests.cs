@@ -70,30 +70,45 @@ public class CameraFollowTests
     }
 
     [Fact]
-    public void TheSwordIsPickedUpInReachWithItsIconFadingInAndDroppedAtThePlayer()
+    public void TheSwordButtonPicksUpTheSwordInReachWithItsIconAndPromptAndDropsItAtThePlayer()
     {
         var room = Scene.Room();
         var sword = Object.Instantiate(room.Sword, new Vector3(-3, -4, 0), Quaternion.identity);
-        var swords = room.Player.GetComponent<SwordPickupScript>();
+        var other = Object.Instantiate(room.Sword, new Vector3(-3, 3, 0), Quaternion.identity);
         var icon = UIManager.SwordCanvas.GetComponentInChildren<Image>();
+        var prompt = UIManager.InstructionCanvas.GetComponentInChildren<TMPro.TextMeshProUGUI>();
         Scene.Run(0.1f);
-        swords.toggleSword();
+        Host.Press(KeyCode.F);                   // none in reach: nothing
         Scene.Run(0.5f);
         Assert.True(sword.activeSelf);
         Assert.Equal(0, icon.color.a);
+        Assert.False(prompt.enabled);
 
         Host.Hold(KeyCode.D);
         Assert.True(RunUntil(() => room.Player.transform.position.x > -4.2f, 2));
-        swords.toggleSword();
+        Host.Release(KeyCode.D);
+        Scene.Run(1.5f);
+        Assert.True(prompt.enabled);             // the pick-up prompt
+        Assert.Equal("<sprite=5> Hold to Charge", prompt.text);
+        Host.Press(KeyCode.F);
         Scene.Run(0.5f);
         Assert.False(sword.activeSelf);
+        Assert.True(other.activeSelf);
         Assert.Equal(1, icon.color.a);
+        Assert.True(prompt.alpha < 1);           // the drop prompt fading in
+        Scene.Run(1.5f);
+        Assert.Equal("<sprite=5> Hold to Charge", prompt.text);
 
-        Scene.Run(0.5f);
-        swords.toggleSword();
+        Host.Press(KeyCode.JoystickButton2);
+        Scene.Run(Host.FrameTime);
         Assert.True(sword.activeSelf);
         Assert.Equal(room.Player.transform.position, sword.transform.position);
         Scene.Run(0.5f);
         Assert.Equal(0, icon.color.a);
+        Host.Hold(KeyCode.A);                    // out of reach: no prompt
+        Scene.Run(1);
+        Host.Release(KeyCode.A);
+        Scene.Run(1.5f);
+        Assert.Equal("", prompt.text);
     }
 }

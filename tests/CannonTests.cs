@@ -32,8 +32,9 @@ public class CannonTests
         Assert.True(flag.IsRaised);
         Assert.NotEmpty(balls);
         Assert.Equal(5, PlayerState.health);
-        float turned = cannon.transform.rotation.eulerAngles.z;   // toward the player: 90 + atan2(-8, -2) = -14 at first
-        Assert.InRange(turned, 330f, 359f);
+        var toPlayer = room.Player.transform.position - cannon.transform.position;    // where the ball knocked it
+        float facing = 450 + Mathf.Atan2(toPlayer.y, toPlayer.x) * Mathf.Rad2Deg;     // 90 + its bearing
+        Assert.InRange(cannon.transform.rotation.eulerAngles.z, facing - 10, facing + 10);   // turning toward it
     }
 
     [Theory]

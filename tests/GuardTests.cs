@@ -64,6 +64,8 @@ public class GuardTests
         Assert.True(StealthTests.Until(() => PlayerState.health == 9, 4));
         var puddle = Object.FindObjectsOfType<Puddle>().Single();
         Assert.True(Vector3.Distance(puddle.transform.position, new Vector3(-6, -3, 0)) < 1);   // where the bottle met the player
+        Scene.Run(0.5f);   // knocked back against the bottom wall, where it stops
+        Assert.InRange(room.Player.transform.position.y, -7f, -6.5f);
 
         var halfway = (puddle.transform.position + room.Player.transform.position) / 2;
         Scene.FirePickup(halfway.x, halfway.y);

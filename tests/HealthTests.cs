@@ -43,18 +43,20 @@ public class HealthTests
     }
 
     [Theory]
-    [InlineData(4f, 2f)]
-    [InlineData(2f, 1f)]
-    public void FireTicksTwiceAndCannotKill(float before, float after)
+    [InlineData(4f, 2f, true)]
+    [InlineData(2f, 1f, true)]
+    [InlineData(4f, 4f, false)]   // a fire pick-up that does not burn on contact
+    public void WalkingIntoAFireThatBurnsOnContactTicksTwiceAndCannotKill(float before, float after, bool burnsOnContact)
     {
         var room = Scene.Room();
-        Scene.Run(0.1f);
+        Scene.FirePickup(-6.5f, -4).setFireOnContact = burnsOnContact;
         var fire = room.Player.transform.Find("Fire").GetComponent<SpriteRenderer>();
         PlayerHealth(room).health = before;
-        room.Player.GetComponent<PlayerState>().setFire();
+        Host.Hold(KeyCode.D);
         Scene.Run(0.5f);
-        Assert.True(fire.enabled);
-        Assert.True(room.UI.transform.Find("Fire Vignette").GetChild(0).GetComponent<Canvas>().enabled);
+        Host.Release(KeyCode.D);
+        Assert.Equal(burnsOnContact, fire.enabled);
+        Assert.Equal(burnsOnContact, room.UI.transform.Find("Fire Vignette").GetChild(0).GetComponent<Canvas>().enabled);
         Scene.Run(2f);
         Assert.Equal(after, PlayerHealth(room).health);
         Assert.False(fire.enabled);
@@ -138,6 +140,8 @@ public class HealthTests
         Assert.False(menu.Find("Death Screen Canvas").gameObject.activeSelf);
         Scene.Run(0.2f);
         Assert.True(menu.Find("Death Screen Canvas").gameObject.activeSelf);
+        Assert.InRange(Camera.main.orthographicSize, 5f, 5.2f);   // still zoomed in on the player
+        Assert.True(Vector2.Distance(Camera.main.transform.position, room.Player.transform.position + new Vector3(-0.1f, -0.95f)) < 0.5f);
         Assert.Equal(0f, Time.timeScale);
         Host.Press(KeyCode.Escape);                 // no pause menu over the death screen
         Scene.Run(0.1f);

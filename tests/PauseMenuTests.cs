@@ -54,6 +54,15 @@ public class PauseMenuTests
         Assert.False(AudioListener.pause);
         Scene.Run(0.5f);
         Assert.Empty(Object.FindObjectsOfType<BoomerangState>());
+
+        Host.Hold(KeyCode.Mouse1);               // an aim alone, let go of during a pause
+        Scene.Run(0.1f);
+        PressPause();
+        Host.Release(KeyCode.Mouse1);
+        Scene.Run(0.1f);
+        PressPause();
+        Scene.Run(0.5f);
+        Assert.False(boomerangs.aimingOrCharging());
     }
 
     [Theory]

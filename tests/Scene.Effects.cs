@@ -1,5 +1,5 @@
 // What the boomerang's effects meet besides the example's room: fire pickups, fire crates with their fire manager,
-// wind, and the player's trigger that takes the keys a boomerang brings back; and the player's throw.
+// and wind; and the player's throw.
 using System.Linq;
 using UnityEngine;
 using Kit = Room;
@@ -78,18 +78,5 @@ public static partial class Scene
             if (walkLit) Kit.Place("Fire Walk", 0, 0).AddComponent<FireWalkScript>().fires = crates;
         });
         return manager;
-    }
-
-    /// <summary>The player's child trigger that takes the keys a returning boomerang carries.</summary>
-    public static BoomerangRetrieve RetrieveTrigger(RoomObjects room)
-    {
-        BoomerangRetrieve retrieve = null;
-        Host.Load(() =>
-        {
-            var go = Kit.Child(room.Player, "Boomerang Retrieve");
-            Kit.Circle(go, 2, true);
-            retrieve = go.AddComponent<BoomerangRetrieve>();
-        });
-        return retrieve;
     }
 }

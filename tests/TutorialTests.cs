@@ -167,6 +167,19 @@ public class TutorialTests
     }
 
     [Fact]
+    public void ABottleGuardsDemoThrowsAtItsTargetWhereItWasPlaced()
+    {
+        var room = Scene.Room();
+        Object.Destroy(room.Guard);
+        var guard = Scene.Guard(room, 8, 0, 2, Enemy.AttackType.ranged);
+        Scene.AttackDemo(guard.gameObject, 4, 5, Scene.TutorialText(-6, -4, false));
+        Scene.Run(3.5f);   // two throws, two seconds apart
+        var puddles = Object.FindObjectsOfType<Puddle>();
+        Assert.Equal(2, puddles.Length);
+        Assert.All(puddles, p => Assert.True(Vector2.Distance(p.transform.position, new Vector2(4, 5)) < 0.5f));
+    }
+
+    [Fact]
     public void AFinishedStepFadesItsWallAwayAndTheFloorBehindIn()
     {
         var room = Scene.Room();
@@ -187,7 +200,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void TheInstructionPromptTakesTheSpritesAndTextOfTheDeviceUsedLast()
+    public void TheInstructionPromptTakesTheSpritesOfTheDeviceUsedLastAndFadesItsTextInOnce()
     {
         var room = Scene.Room();
         var prompts = room.Player.GetComponent<GeneralButtonPrompts>();
@@ -197,14 +210,14 @@ public class TutorialTests
         Host.SetAxis("Left Stick X", 0.5f);
         Scene.Run(0.1f);
         Assert.Equal(prompts.controllerSprites, text.spriteAsset);
-        prompts.setText(GeneralButtonPrompts.State.Aim);
+        Host.SetAxis("Left Stick X", 0);
+        Object.Instantiate(room.Sword, room.Player.transform.position + Vector3.right, Quaternion.identity);
         Scene.Run(0.5f);
         Assert.True(text.alpha < 1);
         Scene.Run(1.5f);
-        Assert.Equal("<sprite=3> Hold to Aim", text.text);
+        Assert.Equal("<sprite=5> Hold to Charge", text.text);
         Assert.True(text.alpha >= 1);
-        prompts.setText(GeneralButtonPrompts.State.Aim);
-        Scene.Run(0.1f);
+        Scene.Run(0.1f);                         // still in reach: no second fade
         Assert.True(text.alpha >= 1);
     }
 }
