@@ -40,13 +40,8 @@ public class SwordPickupScript : MonoBehaviour
     {
         // The prompt follows what the sword button would do: drop the carried sword, or pick up
         // one within reach.
-        bool swordInReach = false;
-        foreach (Collider2D col in Physics2D.OverlapCircleAll(transform.position, pickUpRange, layerMask))
-        {
-            swordInReach |= col.transform.root.tag.Equals("Splitter");
-        }
         buttonPrompts.setText(pickedUpSword ? GeneralButtonPrompts.State.DropSword
-            : swordInReach ? GeneralButtonPrompts.State.PickUpSword : GeneralButtonPrompts.State.None);
+            : swordInReach() != null ? GeneralButtonPrompts.State.PickUpSword : GeneralButtonPrompts.State.None);
     }
 
     public void toggleSword()
@@ -65,21 +60,31 @@ public class SwordPickupScript : MonoBehaviour
     {
         if (!canPickUpSword()) return;
 
-        // Only colliders on the mask's layer within 1.5 units count, and the first one whose root
-        // object is tagged Splitter is taken. The whole root is stored and deactivated.
+        // The whole root is stored and deactivated.
+        GameObject sword = swordInReach();
+        if (sword == null) return;
+        curSword = sword;
+        pickedUpSword = true;
+        curSword.SetActive(false);
+        StartCoroutine(fadeInSword());
+        Debug.Log("Picked Up Sword");       
+    }
+
+    /// <summary>
+    /// Only colliders on the mask's layer within 1.5 units count; the sword is the root object of
+    /// the first one whose root is tagged Splitter, or null when there is none.
+    /// </summary>
+    private GameObject swordInReach()
+    {
         Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, pickUpRange, layerMask);
         foreach (Collider2D col in cols)
         {
             if (col.transform.root.tag.Equals("Splitter"))
             {
-                curSword = col.transform.root.gameObject;
-                pickedUpSword = true;
-                curSword.SetActive(false);
-                StartCoroutine(fadeInSword());
-                Debug.Log("Picked Up Sword");       
-                break;
+                return col.transform.root.gameObject;
             }
         }
+        return null;
     }
 
     private void tryDroppingSword()
