@@ -33,7 +33,7 @@ public class BoomerangManager : MonoBehaviour {
 	private float chargeStartTime;
 	private float smoothedChargePercent;
 	private bool slowingDownTime;
-	private Vector3 recentShootDirection = Vector3.zero;
+	private Vector3 recentShootDirection = Vector3.right;
 
 
 	private const float maxChargeTime = 2.2f;
@@ -221,10 +221,10 @@ public class BoomerangManager : MonoBehaviour {
 			&& !playerController.controls.GetButton(ControlsManager.ButtonType.Aim)) {
 			return false;
 		}
-		// No null check here, unlike the first loop; entries stay in the list until the return
-		// coroutine removes them.
+		// Entries stay in the list until the return coroutine removes them, so a destroyed one is
+		// skipped as in the first loop.
 		foreach (Rigidbody2D rb in boomerangList) {
-			if (rb.GetComponent<BoomerangState>().Going()) {
+			if (rb != null && rb.GetComponent<BoomerangState>().Going()) {
 				return true;
 			}
 		}
@@ -302,7 +302,8 @@ public class BoomerangManager : MonoBehaviour {
 	private IEnumerator handleAiming () {
 		while (overallState.Equals(OverallState.Aiming) || overallState.Equals(OverallState.Charging)) {
 			if (PauseMenuScript.GamePaused) {
-				yield break;
+				yield return null;
+				continue;
 			}
 			Vector3 direction = shootDirection();
 			Vector3 startPosition = this.transform.position + direction * spawnDistance;
@@ -402,8 +403,8 @@ public class BoomerangManager : MonoBehaviour {
 			lineRenderer2.enabled = lineRenderer2.positionCount > 0;
 			yield return null;
 		}
-		// Clears both lines once the state leaves Aiming and Charging, but not when the loop exits
-		// through a pause.
+		// Clears both lines once the state leaves Aiming and Charging; a pause only holds the lines
+		// as they are until it ends.
 		lineRenderer.SetPositions(new Vector3[0]);
 		lineRenderer.enabled = false;
 		lineRenderer2.SetPositions (new Vector3[0]);
@@ -426,6 +427,7 @@ public class BoomerangManager : MonoBehaviour {
 			oldPercent = this.smoothedChargePercent;
 			yield return null;
 			while(PauseMenuScript.GamePaused) {
+				chargeStartTime += Time.unscaledDeltaTime;
 				yield return null;
 			}
 		}

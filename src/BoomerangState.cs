@@ -440,10 +440,10 @@ public class BoomerangState : MonoBehaviour
     {
         if(tornadoPower.isActive)
         {
-            return tornadoSound;
+            return boomerangCollisions.onFire ? fireTornadoSound : tornadoSound;
         }
 
-        return normalSound;
+        return boomerangCollisions.onFire ? fireBoomerangSound : normalSound;
 
     }
 

@@ -104,10 +104,11 @@ public class TornadoPower : MonoBehaviour {
             }
 
             // Hitting an enemy or boss while carrying a bomb or barrel ends the carry: a bomb
-            // explodes here, and dropItem explodes a barrel.
+            // explodes here, and dropItem explodes a barrel. type keeps its last value after a
+            // drop, so only a carry still held counts.
             if(other.gameObject.tag == "Enemy" || other.gameObject.tag == "Boss")
             {
-                if(type == ChildType.bomb || type == ChildType.barrel)
+                if(childObject != null && (type == ChildType.bomb || type == ChildType.barrel))
                 {
                     if (type == ChildType.bomb)
                     {
@@ -240,9 +241,8 @@ public class TornadoPower : MonoBehaviour {
 
     public bool HoldingBomb()
     {
-        // type keeps its last value after a drop, so this depends only on the tornado being active
-        // and the last pickup having been a bomb.
-        return (isActive && type == ChildType.bomb);
+        // type keeps its last value after a drop, so the carried object is checked as well.
+        return (isActive && childObject != null && type == ChildType.bomb);
     }
 
     private IEnumerator dealDamage()

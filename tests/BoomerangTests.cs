@@ -112,6 +112,20 @@ public class BoomerangTests
     }
 
     [Fact]
+    public void AimHeldInTheFrameAfterABoomerangIsGoneAsksForNoCallBack()
+    {
+        var room = Scene.Room();
+        var manager = room.Player.GetComponent<BoomerangManager>();
+        var boomerang = Scene.Throw(new Vector3(-8, 6, 0), 1f);
+        Scene.Run(0.1f);
+        Host.Hold(KeyCode.Mouse1);
+        Object.Destroy(boomerang.gameObject);
+        Host.Step();                                                           // gone at the frame's end, still listed
+        Assert.True(manager.InAir());
+        Assert.False(manager.PressedCallback());
+    }
+
+    [Fact]
     public void AfterASplitTheHandStaysEmptyUntilBothBoomerangsAreBack()
     {
         var room = Scene.Room();

@@ -75,6 +75,18 @@ public class ControlsTests
     }
 
     [Fact]
+    public void ATriggerThrowBeforeTheStickHasMovedStillLeavesAtLaunchSpeed()
+    {
+        var room = Scene.Room();
+        Host.SetAxis("Right Trigger", 1f);
+        Scene.Run(0.1f);
+        Host.SetAxis("Right Trigger", 0f);
+        Scene.Run(1f / 60);
+        var velocity = Object.FindObjectsOfType<BoomerangState>().Single().GetComponent<Rigidbody2D>().velocity;
+        Assert.InRange(velocity.magnitude, 60f, 70f);
+    }
+
+    [Fact]
     public void TheTriggersChargeAndThrowAlongTheStickAndBCallsBack()
     {
         var room = Scene.Room();
