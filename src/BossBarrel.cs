@@ -82,9 +82,9 @@ public class BossBarrel : MonoBehaviour
         foreach (var item in hit)
         {
             Vector3 direction = (item.transform.position - transform.position).normalized;
-            float t = Time.time - spawnTime;
-            // Knockback weakens with barrel age, e.g. 12 at 1 s and 6 at 4 s. At t near 0 the
-            // value grows without bound.
+            // Knockback weakens with barrel age, e.g. 12 at 1 s and 6 at 4 s. The age counts as at
+            // least one physics step, so a barrel set off the frame it spawns pushes at about 85.
+            float t = Mathf.Max(Time.time - spawnTime, Time.fixedDeltaTime);
             direction = direction * Mathf.Pow(t, -0.5f) * 12;
             if (item.gameObject.tag == "Player")
             {

@@ -37,7 +37,7 @@ public class BossLevelFadeScript : MonoBehaviour
     void Update()
     {
         // Waits 1 s, then fades at 0.5 alpha per second, so it is clear after about 3 s.
-        if( Time.time - buildUpStartTime > buildUpWaitTime )
+        if( ENABLED && Time.time - buildUpStartTime > buildUpWaitTime )
         {
             a = Mathf.MoveTowards(a, 0f, Time.deltaTime * buildUpSpeed);
             fadeIn.color = new Color(fadeIn.color.r, fadeIn.color.g, fadeIn.color.b, a);

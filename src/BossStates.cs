@@ -155,6 +155,7 @@ public class BossStates : MonoBehaviour
         while (bmg.aimingOrCharging()) {
             bmg.handleCancel();
             bmg.StopCharging();
+            bmg.stopAimingBoomerang();
             Time.timeScale = 1f;
             yield return null;
         }
@@ -247,6 +248,7 @@ public class BossStates : MonoBehaviour
         // it starts only once.
         if (GetComponent<Health>().health <= 0) {
             StartCoroutine(VictorySequence());
+            return;
         }
 
         // Destroyed henchmen compare equal to null under Unity's overloaded equality, so this

@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class CharacterCollision : MonoBehaviour
 {
+    private int charactersInFront;
+
     /// <summary>
     /// Handle wether a character should be rendered in front or behind another
     /// </summary>
@@ -29,6 +31,12 @@ public class CharacterCollision : MonoBehaviour
             {
                 // A collider with no parent is not a character and is ignored.
                 return; //collider is irrelevant
+            }
+
+            // A collider that is not on a character with a terrain collider is ignored as well.
+            if (otherRoot == null || otherRoot.Find("Terrain Collider") == null)
+            {
+                return;
             }
 
             Transform root;
@@ -65,13 +73,18 @@ public class CharacterCollision : MonoBehaviour
     /// <returns></returns>
     IEnumerator goBehind(Transform otherRoot, Transform root)
     {
-        // Order 0 draws this character behind; 1 is restored once the other moves back or is
-        // destroyed.
+        // Order 0 draws this character behind; 1 is restored once every character in front has
+        // moved back or been destroyed.
+        charactersInFront++;
         GetComponentInParent<SpriteRenderer>().sortingOrder = 0;
 
         //wait while the other character stays in front
         yield return new WaitWhile(() => otherRoot != null && otherRoot.Find("Terrain Collider").position.y < root.Find("Terrain Collider").position.y);
 
-        GetComponentInParent<SpriteRenderer>().sortingOrder = 1;
+        // Another character may still stand in front of this one.
+        if (--charactersInFront == 0)
+        {
+            GetComponentInParent<SpriteRenderer>().sortingOrder = 1;
+        }
     }
 }

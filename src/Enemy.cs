@@ -106,6 +106,7 @@ public class Enemy : MonoBehaviour
     private DashState dashAttackState;
     private bool doneDashingSignal;
     private Coroutine scanCoroutine;
+    private Coroutine tutorialDash;
     private GameObject flag;
     private ShowAttackForTutorial showAttackForTutorial;
 
@@ -465,10 +466,10 @@ public class Enemy : MonoBehaviour
                         Debug.LogError("Doesn't work!");
                     }
                     pickupPos = lastKnownPos + (Vector3)(UnityEngine.Random.insideUnitCircle.normalized * minRadius);
-                    pickupPos = clampLoc(targetPos);
+                    pickupPos = clampLoc(pickupPos);
                 }
 
-                Vector3 spawn_pos = transform.position;
+                Vector3 spawn_pos = pickupPos;
                 spawn_pos = clampLoc(spawn_pos);
                 hpr.spawnHealthPickup(spawn_pos);
             }
@@ -1077,7 +1078,7 @@ public class Enemy : MonoBehaviour
     public void receiveAlertLastSeenPos(Vector3 lastSeenPos, Transform sender)
     {
         if (barrelThrower) return;
-        if (detection == null || player == null) return;
+        if (detection == null || player == null || !alive) return;
 
         float oldDistanceToPlayer = Vector3.Distance(detection.LastSeenPlayerPos, player.position);
         float newDistanceToPlayer = Vector3.Distance(lastSeenPos, player.position);
@@ -1116,7 +1117,7 @@ public class Enemy : MonoBehaviour
 
     public void receiveAlertScan(Vector3 lastSeenPos, Transform sender)
     {
-        if (barrelThrower) return;
+        if (barrelThrower || !alive) return;
         if (!state.Equals(States.attack)
             && !state.Equals(States.runToPlayer)
             && !state.Equals(States.scan)
@@ -1173,7 +1174,7 @@ public class Enemy : MonoBehaviour
                     Debug.LogError("Doesn't work!");
                 }
                 nudgePos = lastKnownPos + (Vector3)(UnityEngine.Random.insideUnitCircle.normalized * moveSpeed * Time.deltaTime);
-                nudgePos = clampLoc(targetPos);
+                nudgePos = clampLoc(nudgePos);
             }
             transform.position = Vector3.MoveTowards(transform.position, nudgePos, moveSpeed * Time.deltaTime);
         }
@@ -1232,8 +1233,11 @@ public class Enemy : MonoBehaviour
             }
         } else if (attackType == AttackType.melee)
         {
-            StopCoroutine(dash());
-            StartCoroutine(dash(target));
+            if (tutorialDash != null)
+            {
+                StopCoroutine(tutorialDash);
+            }
+            tutorialDash = StartCoroutine(dash(target));
         }
     }
 

@@ -277,14 +277,16 @@ public class PotentialFields : MonoBehaviour
                         break;
                     }
 
-                    if (bottom_index >= 0 && bottom_index < yLength)
+                    // The ring runs wider than the obstacle; its edges lie between left and right.
+                    var onObstacle = x_pos >= left_index && x_pos <= right_index;
+                    if (onObstacle && bottom_index >= 0 && bottom_index < yLength)
                     {
                         // Edge cells of the obstacle itself are set to MaxValue, overwriting any
                         // accumulated strength, so they never win the minimum search.
                         potentialMap[x_pos, bottom_index] = float.MaxValue;
                     }
 
-                    if (top_index >= 0 && top_index < yLength)
+                    if (onObstacle && top_index >= 0 && top_index < yLength)
                     {
                         potentialMap[x_pos, top_index] = float.MaxValue;
                     }
@@ -314,12 +316,13 @@ public class PotentialFields : MonoBehaviour
                         break;
                     }
 
-                    if (left_index >= 0 && left_index < xLength)
+                    var onObstacle = y_pos >= bottom_index && y_pos <= top_index;
+                    if (onObstacle && left_index >= 0 && left_index < xLength)
                     {
                         potentialMap[left_index, y_pos] = float.MaxValue;
                     }
 
-                    if (right_index >= 0 && right_index < xLength)
+                    if (onObstacle && right_index >= 0 && right_index < xLength)
                     {
                         potentialMap[right_index, y_pos] = float.MaxValue;
                     }

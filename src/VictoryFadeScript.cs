@@ -88,7 +88,7 @@ public class VictoryFadeScript : MonoBehaviour
             newSound.pitch = Random.Range(1.1f, 0.8f);
             newSound.Play();
             fire.volume = Mathf.MoveTowards(fire.volume, 1f, 0.05f);
-            Destroy(newSound, 5f);
+            Destroy(newSound.gameObject, 5f);
             yield return new WaitForSeconds(increment);
             // The gap between blasts shrinks by 0.15 toward 0.6 seconds: 1.3, 1.15, 1.0, 0.85,
             // 0.7, then 0.6.

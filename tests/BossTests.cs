@@ -113,14 +113,29 @@ public class BossTests
     }
 
     [Fact]
+    public void ABarrelSetOffInTheFrameItSpawnsPushesThePlayerAwayAtAFiniteSpeed()
+    {
+        var level = Scene.BossLevel();
+        var player = level.Room.Player;
+        level.Barrels[0].transform.position = player.transform.position + new Vector3(1, 0, 0);
+        Host.Step();                                        // the barrel's first frame
+        level.Barrels[0].GetComponent<BossBarrel>().explode();
+        var push = player.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(push.x < 0 && push.magnitude < 1000f, push.ToString());
+    }
+
+    [Fact]
     public void AtZeroHealthTheVictorySequenceRemovesEveryGuardAndLoadsTheCredits()
     {
         var level = Scene.BossLevel();
         var boss = level.Boss;
         Scene.SkipBossIntro(boss);
         Run(level, 0.5f);
+        Host.Hold(KeyCode.Mouse1);                          // aiming as the boss falls
+        Run(level, 0.1f);
         boss.takeDamage(100);
         Run(level, 0.9f);
+        Assert.False(level.Room.Player.transform.Find("Line Renderer 1").GetComponent<LineRenderer>().enabled);
         Assert.True(boss.Dying);
         Assert.True(Camera.main.orthographicSize < 7f);      // zooming in on the boss
         Assert.True(Vector2.Distance(Camera.main.transform.position, boss.transform.position) < 2f);
