@@ -28,6 +28,7 @@ public class Flag : MonoBehaviour
     private float timeBeforeSpawn = 10f;
     public GameObject waveLinePrefab;
     private int currID = 0;
+    private Coroutine raising;
 
     // Start is called before the first frame update
 
@@ -84,7 +85,7 @@ public class Flag : MonoBehaviour
         {
             // isRaised is set after the coroutine starts, but the coroutine does not read it
             // before its first yield.
-            StartCoroutine(raiseFlagOverTime());
+            raising = StartCoroutine(raiseFlagOverTime());
             isRaised = true;
             StartCoroutine(drawWaves());
         }
@@ -136,9 +137,11 @@ public class Flag : MonoBehaviour
 
     private IEnumerator lowerFlagOverTime()
     {
-        // Passing a fresh enumerator does not stop the already running raise; the takingFlag
-        // checks are what end it.
-        StopCoroutine(raiseFlagOverTime());
+        // A raise still running would move the sprite back up against this one.
+        if (raising != null)
+        {
+            StopCoroutine(raising);
+        }
         idleSprite.SetActive(true);
         wavingSprite.SetActive(false);
         float dist = float.MaxValue;
@@ -166,8 +169,9 @@ public class Flag : MonoBehaviour
     private IEnumerator spawnTimer()
     {
         timing = true;
-        // Same fresh-enumerator call as above; the old blink ends on its own when timing goes
-        // false.
+        timeImage.enabled = true;
+        // A fresh enumerator stops no running blink; the old blink ends on its own when timing
+        // goes false.
         StopCoroutine(TimerBlink());
         StartCoroutine(TimerBlink());
         float timer = timeBeforeSpawn;

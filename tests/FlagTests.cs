@@ -39,6 +39,22 @@ public class FlagTests
     }
 
     [Fact]
+    public void AFlagLoweredWhileStillGoingUpComesBackDown()
+    {
+        var room = Scene.Room();
+        var flag = Scene.Flag(room, 9, 0, 1, new Vector2(10, -6));
+        Scene.Run(0.1f);
+        var idle = flag.transform.Find("Idle Flag");
+        var lowered = idle.position;
+        flag.raiseFlag();
+        Scene.Run(0.2f);
+        flag.lowerFlag();
+        Scene.Run(1);
+        Assert.True(Vector3.Distance(lowered, idle.position) <= 0.1f, idle.position.ToString());
+        Assert.True(idle.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ThePlayerWhoTouchesTheFlagTakesItAndNoWaveComes()
     {
         var room = Scene.Room();
