@@ -305,9 +305,9 @@ public class BoomerangState : MonoBehaviour
                 // Over 20 frames fire smoke goes from black toward mid-grey as alpha falls from 1
                 // to 0.05; the object is destroyed after 0.5 s anyway, so the null check ends the
                 // loop early.
-                float t = (float)i / 20f;
+                float t = i / 20f;
                 float newRGB = Mathf.Lerp(0f, 0.5f, t);
-                float newA = Mathf.Lerp(1, 0, (float)i * 1f / 20f * 1f);
+                float newA = Mathf.Lerp(1, 0, i / 20f);
                 newSmoke.GetComponent<SpriteRenderer>().color = new Color(newRGB, newRGB, newRGB, newA);
                 yield return new WaitForEndOfFrame();
             }
@@ -323,8 +323,8 @@ public class BoomerangState : MonoBehaviour
                     yield break;
                 }
 
-                float t = (float)i / 20f;
-                float newA = Mathf.Lerp(1, 0, (float)i * 1f / 20f * 1f);
+                float t = i / 20f;
+                float newA = Mathf.Lerp(1, 0, i / 20f);
                 newSmoke.GetComponent<SpriteRenderer>().color = new Color(cur.r, cur.g, cur.b, newA);
                 yield return new WaitForEndOfFrame();
             }

@@ -174,7 +174,7 @@ public class BossStates : MonoBehaviour
 			endPos = new Vector3(transform.position.x,  transform.position.y, camTransform.position.z);
 			camTransform.position = Vector3.Lerp(startPos, endPos, t);
 			cam.orthographicSize = Mathf.Lerp(startSize, endSize, t);
-			t += Time.deltaTime * 1f;
+			t += Time.deltaTime;
 			yield return null;
 		}
 
@@ -455,7 +455,7 @@ public class BossStates : MonoBehaviour
         Vector3 dir = (player.position - transform.position).normalized;
         // The spawn point is 1 unit toward the player, clamped inside the arena so the barrel
         // never spawns past the walls.
-        Rigidbody2D clone = Instantiate(movingBarrel, clampLoc(transform.position + dir*1), spawnRotation) as Rigidbody2D;
+        Rigidbody2D clone = Instantiate(movingBarrel, clampLoc(transform.position + dir), spawnRotation);
         clone.velocity = barrelSpeed * dir;
     }
 

@@ -126,7 +126,7 @@ public class CameraShake : MonoBehaviour
             {
                 strength = Mathf.Lerp(creditsPeakAmplitude, 0f, (elapsed - creditsBuildUpTime) / creditsDieAwayTime);
             }
-            setOffset((Vector3)(Random.insideUnitCircle * strength));
+            setOffset(Random.insideUnitCircle * strength);
             yield return null;
             elapsed = Time.time - start;
         }
@@ -146,7 +146,7 @@ public class CameraShake : MonoBehaviour
         while (Time.unscaledTime < shakeEnd)
         {
             float strength = currentAmplitude(Time.unscaledTime);
-            setOffset((Vector3)(Random.insideUnitCircle * strength));
+            setOffset(Random.insideUnitCircle * strength);
             yield return null;
         }
         shakeRoutine = null;

@@ -290,7 +290,7 @@ public class Cannon : MonoBehaviour
         yield return new WaitForSeconds(0.02f);
         
         Quaternion initalRotation = Quaternion.Euler(new Vector3(0, 0, 0));
-        GameObject bottleInstance = (GameObject)Instantiate(cannonBall, ballSpawnPoint(shootDirection), initalRotation);
+        GameObject bottleInstance = Instantiate(cannonBall, ballSpawnPoint(shootDirection), initalRotation);
         // Speed is 20 units per second since shootDirection is unit length in both modes.
         bottleInstance.GetComponent<Rigidbody2D>().velocity = shootDirection * 20;
     }

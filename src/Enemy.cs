@@ -974,7 +974,7 @@ public class Enemy : MonoBehaviour
 
         foreach (RaycastHit2D hit in hits)
         {
-            GameObject gameObj = (hit.collider.transform as Transform).gameObject;
+            GameObject gameObj = hit.collider.transform.gameObject;
             if (gameObj.tag == "Inner Wall" || gameObj.tag == "Outer Wall")
             {
                 return false;
@@ -1187,7 +1187,7 @@ public class Enemy : MonoBehaviour
 
     void setSprite(Vector3 _targetPos)
     {
-        Vector2 dir = (Vector2)(_targetPos - transform.position);
+        Vector2 dir = _targetPos - transform.position;
 
         // During a dash the sprite always faces left or right.
         if (Mathf.Abs(dir.x) > Mathf.Abs(dir.y) || dashAttackState.Equals(DashState.InDash))
@@ -1436,7 +1436,7 @@ public class Enemy : MonoBehaviour
         // one dash deals at most one hit.
         if (col.transform.root.gameObject.tag.Equals("Player") && dashAttackState.Equals(DashState.InDash))
         {
-            player.GetComponent<PlayerState>().TriggerKnockbackAndTakeDamage(1*2, meleeAttackKnockbackVelocity());
+            player.GetComponent<PlayerState>().TriggerKnockbackAndTakeDamage(2, meleeAttackKnockbackVelocity());
             doneDashingSignal = true;
         }
     }

@@ -62,7 +62,7 @@ public class OldCameraController : MonoBehaviour {
         }//foreach
 
         // An empty Targets list divides by zero and gives a NaN position.
-        averagePosition = positionSum / (float)Targets.Count;
+        averagePosition = positionSum / Targets.Count;
 
         float totalWidth = b.extents.x + b.extents.y;
         // e.g. extents x 10 and y 15 give 25 against 50, so t is 0.5 and depth -20.

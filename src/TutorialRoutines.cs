@@ -34,7 +34,7 @@ public class TutorialRoutines : MonoBehaviour
     /// Holds one enumerator per step, created once in Start. An enumerator can only be run through
     /// once, which is why generalWait puts a fresh copy of itself back after finishing.
     /// </summary>
-    private Dictionary<State, System.Collections.IEnumerator> keyboardTutorials;
+    private Dictionary<State, IEnumerator> keyboardTutorials;
     
     void Start()
     {
@@ -42,7 +42,7 @@ public class TutorialRoutines : MonoBehaviour
         boomerangManager = PlayerController.Player.GetComponent<BoomerangManager>();
         playerController = PlayerController.Player.GetComponent<PlayerController>();
         controls = playerController.controls;
-        this.keyboardTutorials = new Dictionary<State, System.Collections.IEnumerator> {
+        this.keyboardTutorials = new Dictionary<State, IEnumerator> {
             {State.General, generalWait()},
             {State.WASD, wasdWait()},
             {State.Aim, aimWait()},
@@ -128,7 +128,7 @@ public class TutorialRoutines : MonoBehaviour
         while (boomerangManager.ReachedMaximumCharge()==false)
         {
             yield return null;
-        };
+        }
         yield break;
     }
 
