@@ -136,9 +136,8 @@ public class BossStates : MonoBehaviour
 
     public bool doneWaiting() {
         float diff = Time.time - startTime;
-        // This must stay equal to waitTime + moveWaitTime + turnWaitTime + soundWaitTime (4 + 2.3
-        // + 0.3 + 3 = 9.6 s), the end of the intro that Update runs.
-        return diff > (4+2.3f+0.3f+3f);
+        // The end of the intro that Update runs (4 + 2.3 + 0.3 + 3 = 9.6 s).
+        return diff > waitTime + moveWaitTime + turnWaitTime + soundWaitTime;
     }
 
     IEnumerator VictorySequence() {

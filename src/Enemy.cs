@@ -75,7 +75,7 @@ public class Enemy : MonoBehaviour
     private const float dashRange = 10f;
     private const float dashFrequency = 3f;
     private const float dashStopDistance = 1.5f;
-    private const float dashMoveSpeedMultiplier = 28f / 3.5f;
+    private const float dashMoveSpeedMultiplier = 28f / defaultMoveSpeed;
 
     private bool alive;
 
@@ -881,10 +881,9 @@ public class Enemy : MonoBehaviour
             scanLocked = false;
 
             float scanStartTime = Time.time;
-            // A scan leg ends when the guard is within 3 units of the point or after 10 seconds
-            // (dashRange is used as the time limit here), so an unreachable point cannot hold the
-            // guard forever.
-            while (Vector3.Distance(targetPos, transform.position) > 3f && Time.time - scanStartTime < dashRange)
+            // A scan leg ends when the guard is within 3 units of the point or after 10 seconds, so
+            // an unreachable point cannot hold the guard forever.
+            while (Vector3.Distance(targetPos, transform.position) > 3f && Time.time - scanStartTime < 10f)
             {
                 move();
                 if (state.Equals(States.scan))
@@ -896,7 +895,7 @@ public class Enemy : MonoBehaviour
             // Each pass widens the search ring by a factor of 1.5: 5, 7.5, 11.25, 16.875, then
             // 25.3, which is past lookDistance (20), so from then on points are picked around the
             // world origin instead of the remembered position.
-            minRadius *= dashStopDistance;
+            minRadius *= 1.5f;
             animator.SetBool("Idle", true);
         }
         // Once the guard has left scan or patrol, it stops in place, goes back to chase speed, and

@@ -52,13 +52,13 @@ public class EnemyHit : MonoBehaviour
             if (isBoss) {
                 // Damage grows with the square root of the boomerang's speed but never drops below
                 // 1.5. Speed 25 gives 0.3 × 5 = 1.5, and speed 100 gives 3.
-                bossStates.takeDamage(Mathf.Max(0.3f * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
+                bossStates.takeDamage(Mathf.Max(BoomerangCollisions.damage * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
                 if (boomerangScript.onFire) {
                     bossStates.setFire();
                 }
             // cannon enemy section
             } else if (isCannonEnemy) {
-                cannonEnemy.takeDamage(Mathf.Max(0.3f * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
+                cannonEnemy.takeDamage(Mathf.Max(BoomerangCollisions.damage * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
                 // Only cannon enemies flash red here, for 0.2 seconds.
                 StartCoroutine(redFlash());
                 if (boomerangScript.onFire) {
@@ -71,10 +71,10 @@ public class EnemyHit : MonoBehaviour
                 if (other.GetComponent<TornadoPower>().ChildObject == transform.parent) {
                     return;
                 }
-                // Knockback follows the boomerang's velocity with a strength of 15 and is applied
+                // Knockback follows the boomerang's velocity with a drag of 15 and is applied
                 // before the damage.
                 enemyScript.triggerKnockback(rb.velocity, 15f);
-                enemyScript.takeDamage(Mathf.Max(0.3f * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
+                enemyScript.takeDamage(Mathf.Max(BoomerangCollisions.damage * Mathf.Sqrt(rb.velocity.magnitude), 1.5f));
                 if (boomerangScript.onFire) {
                     enemyScript.setFire();
                 }
