@@ -105,7 +105,7 @@ public class BarrelExplosion : MonoBehaviour
 
     private void playSmokeCloudParticle()
     {
-        var particleSys1 = Instantiate(smokeCloudPrefab, transform.position, Quaternion.identity);
-        particleSys1.Play();
+        var particleSys = Instantiate(smokeCloudPrefab, transform.position, Quaternion.identity);
+        particleSys.Play();
     }
 }

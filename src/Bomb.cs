@@ -153,7 +153,7 @@ public class Bomb : MonoBehaviour
 
     private void playSmokeCloudParticle()
     {
-        var particleSys1 = Instantiate(smokeCloudPrefab, transform.position, Quaternion.identity);
-        particleSys1.Play();
+        var particleSys = Instantiate(smokeCloudPrefab, transform.position, Quaternion.identity);
+        particleSys.Play();
     }
 }

@@ -97,13 +97,13 @@ public class Cannon : MonoBehaviour
 
                 if (spottedPlayer)
                 {
-                    Vector3 cannonPosition = PlayerController.Player.transform.position - transform.position;
+                    Vector3 toPlayer = PlayerController.Player.transform.position - transform.position;
                     
                     //if player is in the radius of the cannon it will follow it until player moves out of this range
-                    if (Vector3.Angle(Vector3.zero - transform.position, cannonPosition) < 60)
+                    if (Vector3.Angle(Vector3.zero - transform.position, toPlayer) < 60)
                     {
                         dontFire = false;
-                        float angle = Mathf.Atan2(cannonPosition.y, cannonPosition.x) * Mathf.Rad2Deg;
+                        float angle = Mathf.Atan2(toPlayer.y, toPlayer.x) * Mathf.Rad2Deg;
                         // The +90 offset aligns the sprite's forward with the aim angle, e.g. a
                         // player straight right (0 degrees) gives a 90 degree rotation.
                         Quaternion q = Quaternion.AngleAxis(angle + 90, Vector3.forward);
@@ -290,9 +290,9 @@ public class Cannon : MonoBehaviour
         yield return new WaitForSeconds(0.02f);
         
         Quaternion initalRotation = Quaternion.Euler(new Vector3(0, 0, 0));
-        GameObject bottleInstance = Instantiate(cannonBall, ballSpawnPoint(shootDirection), initalRotation);
+        GameObject ballInstance = Instantiate(cannonBall, ballSpawnPoint(shootDirection), initalRotation);
         // Speed is 20 units per second since shootDirection is unit length in both modes.
-        bottleInstance.GetComponent<Rigidbody2D>().velocity = shootDirection * 20;
+        ballInstance.GetComponent<Rigidbody2D>().velocity = shootDirection * 20;
     }
 
     private Vector3 ballSpawnPoint(Vector3 shootDirection)

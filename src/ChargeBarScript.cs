@@ -32,13 +32,13 @@ public class ChargeBarScript : MonoBehaviour
     void Update()
     {
         float percent = boomerangManager.SmoothedChargePercent;
-        updateStealthBarColor(percent);
-        updateStealthBarSize(percent);
-        updateStealthBarFade(percent);
+        updateChargeBarColor(percent);
+        updateChargeBarSize(percent);
+        updateChargeBarFade(percent);
     }
 
     // Update how big or small the bar should be
-    private void updateStealthBarSize(float percent)
+    private void updateChargeBarSize(float percent)
     {
         // update height of bar as its percent of the container
         chargeBarFill.rectTransform.sizeDelta = Vector2.MoveTowards(
@@ -49,7 +49,7 @@ public class ChargeBarScript : MonoBehaviour
     }
 
     // update the bars fade, quick in while charging and slow out when empty
-    private void updateStealthBarFade(float percent)
+    private void updateChargeBarFade(float percent)
     {
         if (percent > 0)
         {
@@ -64,7 +64,7 @@ public class ChargeBarScript : MonoBehaviour
     }
 
     // update bar color based on the percentage
-    private void updateStealthBarColor(float percent)
+    private void updateChargeBarColor(float percent)
     {
         // Interpolate between colours deending on the percentage of the meter
         Color newBarColor = Color.Lerp(Color.cyan, Color.blue, percent);

@@ -18,10 +18,10 @@ public class EnemyHealthBar : MonoBehaviour
     {
         // For example, health 3 out of a maxHealth of 4 gives a fill of 0.75.
         percent = GetComponent<Health>().health / GetComponent<Health>().maxHealth;
-        updateStealthBarSize(percent);
+        updateHealthBarSize(percent);
     }
 
-    void updateStealthBarSize(float percent) {
+    void updateHealthBarSize(float percent) {
         healthBarFill.fillAmount = percent;
     }
 }

@@ -22,7 +22,7 @@ public class HealthPickupManager : MonoBehaviour
         // or below the coconut, giving roughly even odds.
         GameObject healItemPrefab = Random.Range(0.0f, 1.0f) > 0.5f ? BananaHealthPickupPrefab : CoconutHealthPickupPrefab;
         // Spawns one unit above the given position.
-        GameObject healItem = Instantiate(healItemPrefab, position + Vector3.up, Quaternion.identity);
+        Instantiate(healItemPrefab, position + Vector3.up, Quaternion.identity);
     }
 
     void OnTriggerEnter2D(Collider2D collision)
