@@ -307,7 +307,7 @@ public class BoomerangState : MonoBehaviour
                 // loop early.
                 float t = i / 20f;
                 float newRGB = Mathf.Lerp(0f, 0.5f, t);
-                float newA = Mathf.Lerp(1, 0, i / 20f);
+                float newA = Mathf.Lerp(1, 0, t);
                 newSmoke.GetComponent<SpriteRenderer>().color = new Color(newRGB, newRGB, newRGB, newA);
                 yield return new WaitForEndOfFrame();
             }
@@ -324,7 +324,7 @@ public class BoomerangState : MonoBehaviour
                 }
 
                 float t = i / 20f;
-                float newA = Mathf.Lerp(1, 0, i / 20f);
+                float newA = Mathf.Lerp(1, 0, t);
                 newSmoke.GetComponent<SpriteRenderer>().color = new Color(cur.r, cur.g, cur.b, newA);
                 yield return new WaitForEndOfFrame();
             }
